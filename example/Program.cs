@@ -2,9 +2,7 @@
 // game as a button or a collision would. Game time runs at 30 frames a second, during `wait S`
 // and `leaderboard` only. See README.md for the commands.
 using System;
-using System.Collections.Generic;
 using System.Globalization;
-using PlayFab.ClientModels;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -19,9 +19,6 @@ public class Purchaser : MonoBehaviour, IStoreListener
 
     public void Initialize()
     {
-        if (storeController != null)
-            return;
-
         var builder = ConfigurationBuilder.Instance(StandardPurchasingModule.Instance());
         foreach (var item in PlayfabDataStore.catalogItems)
         {
