@@ -23,6 +23,7 @@ public static class PlayfabDataStore
 
     public static List<CatalogItem> catalogItems;
 
+    // The server auth code is a credential and is left out of the log.
     public static void OutputData()
     {
         Debug.Log(">PLAYFAB DATA: playFabID: " + playFabID);
@@ -30,6 +31,9 @@ public static class PlayfabDataStore
         Debug.Log(">PLAYFAB DATA: leaderboardWinValue: " + leaderboardWinValue);
         Debug.Log(">PLAYFAB DATA: currentlyActiveLeaderboardVersionCode: " + currentlyActiveLeaderboardVersionCode);
         Debug.Log(">PLAYFAB DATA: lastWeekLeaderboardVersionCode: " + lastWeekLeaderboardVersionCode);
+        Debug.Log(">PLAYFAB DATA: currentLeaderboardPlacement: " + currentLeaderboardPlacement + ", currentLeaderboardScore: " + currentLeaderboardScore);
+        Debug.Log(">PLAYFAB DATA: lastWeekLeaderboardPlacement: " + lastWeekLeaderboardPlacement + ", lastWeekLeaderboardScore: " + lastWeekLeaderboardScore);
+        Debug.Log(">PLAYFAB DATA: nextBoardResetDateTime: " + nextBoardResetDateTime);
         Debug.Log(">PLAYFAB DATA: catalogItems: " + (catalogItems == null ? 0 : catalogItems.Count));
     }
 }
