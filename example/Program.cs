@@ -3,7 +3,6 @@
 // and `leaderboard` only. See README.md for the commands.
 using System;
 using System.Globalization;
-using UnityEngine;
 using UnityEngine.UI;
 
 Scene.Load ();
@@ -25,8 +24,8 @@ while ((line = Console.ReadLine ()) != null) {
 		case "fire currency": Scene.ads.FireOnAdForCurrencyFinished (); break;
 		case "fire double": Scene.ads.FireOnAdForDoubleRoundCurrencyFinished (); break;
 		case "fire saveme": Scene.ads.FireOnAdForSaveMeFinished (); break;
-		case "pickup": Collide (Scene.coin); break;
-		case "powerup": Collide (Scene.powerUpBox); break;
+		case "pickup": Scene.Collide (Scene.coin); break;
+		case "powerup": Scene.Collide (Scene.powerUpBox); break;
 		case "login": PlayfabApiCalls.instance.PlayFabLogIn (); break;
 		case "leaderboard": Leaderboard (); break;
 		case "submit": PlayfabApiCalls.instance.PlayFabUpdatePlayerStatisticCloudScript (int.Parse (argument)); break;
@@ -34,13 +33,6 @@ while ((line = Console.ReadLine ()) != null) {
 		case "quit": return;
 		default: Console.WriteLine ("unknown command: " + line); break;
 	}
-}
-
-// The physics engine reports an active collider entering the pickup trigger.
-static void Collide (GameObject other)
-{
-	if (other.activeSelf) Scene.trigger.SendMessage ("OnTriggerEnter2D", other.GetComponent<Collider2D> ());
-	else Console.WriteLine (other.name + " is not active");
 }
 
 // Refreshes the leaderboards, running frames until the refresh is over (10 s of game time at most),

@@ -82,6 +82,13 @@ public static class Scene
 		for (int frame = 0; frame < seconds * 30; frame++) Step ();
 	}
 
+	// The physics engine reports an active collider entering the pickup trigger.
+	public static void Collide (GameObject other)
+	{
+		if (other.activeSelf) trigger.SendMessage ("OnTriggerEnter2D", other.GetComponent<Collider2D> ());
+		else System.Console.WriteLine (other.name + " is not active");
+	}
+
 	static GameObject Create (string name, Vector3 position = default)
 	{
 		var gameObject = new GameObject (name);

@@ -3,11 +3,6 @@ using Xunit;
 
 public class PickupTests : SceneTest
 {
-	static void Collide (GameObject other)
-	{
-		Scene.trigger.SendMessage ("OnTriggerEnter2D", other.GetComponent<Collider2D> ());
-	}
-
 	[Fact]
 	public void TriggerFollowsTheArrow ()
 	{
@@ -21,7 +16,7 @@ public class PickupTests : SceneTest
 	public void CoinPaysOneAndFliesToItsTarget ()
 	{
 		Scene.Step ();
-		Collide (Scene.coin);
+		Scene.Collide (Scene.coin);
 
 		Assert.Equal (1, Scores.Currency);
 		Assert.Equal (Scene.coin.transform.position, Scene.particles.transform.position);
@@ -38,7 +33,7 @@ public class PickupTests : SceneTest
 	public void PowerUpBoxSpawnsOnePowerUpAndIsDeactivated ()
 	{
 		Scene.Step ();
-		Collide (Scene.powerUpBox);
+		Scene.Collide (Scene.powerUpBox);
 
 		Assert.Single (Scene.powerUps, powerUp => powerUp.activeSelf);
 		Assert.False (Scene.powerUpBox.activeSelf);
@@ -52,7 +47,7 @@ public class PickupTests : SceneTest
 		var rock = new GameObject ("Rock");
 		rock.AddComponent<Collider2D> ();
 		Scene.Step ();
-		Collide (rock);
+		Scene.Collide (rock);
 
 		Assert.Equal (0, Scores.Currency);
 		Assert.False (Scene.particles.isPlaying);
