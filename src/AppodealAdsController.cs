@@ -315,9 +315,8 @@ public class AppodealAdsController : MonoBehaviour, IRewardedVideoAdListener, II
 	{
 		UnityEngine.Debug.Log ("APPODEAL OnRewardedVideoExpired");
 
-		// An expired rewarded video falls back to Unity Ads with the generic "rewardedVideo"
-		// placement, whatever placement was requested.
-		UnityAds.instance.ShowUnityAdFiller ("rewardedVideo");
+		// Nobody asked for a video here, so none is shown: the expired one is only loaded again.
+		Appodeal.cache (Appodeal.REWARDED_VIDEO);
 	}
 	#endregion
 
@@ -352,7 +351,7 @@ public class AppodealAdsController : MonoBehaviour, IRewardedVideoAdListener, II
 	{
 		UnityEngine.Debug.Log("APPODEAL onInterstitialExpired");
 
-		UnityAds.instance.ShowUnityAdFiller (string.Empty);
+		Appodeal.cache (Appodeal.INTERSTITIAL);
 	}
 	#endregion
 

@@ -99,6 +99,8 @@ public class PlayfabApiCalls : MonoBehaviour
             Debug.Log(">PLAYFAB: Cloud Script ExecuteCloudScript FAILED");
             Debug.Log(error.ErrorMessage);
             Debug.Log(error.ErrorDetails);
+            // The sequence goes on without this score.
+            isPlayFabNextCallFinished = true;
         });
     }
 
@@ -138,6 +140,7 @@ public class PlayfabApiCalls : MonoBehaviour
             isPlayFabNextCallFinished = true;
         }, error => {
             Debug.LogError(error.GenerateErrorReport());
+            StopAllCoroutines();
         });
     }
 
@@ -184,6 +187,8 @@ public class PlayfabApiCalls : MonoBehaviour
                 Debug.Log("User Data Can’t Updated");
                 Debug.Log(error.ErrorMessage);
                 Debug.Log(error.ErrorDetails);
+                // The sequence goes on without this score.
+                isPlayFabNextCallFinished = true;
             });
     }
 
@@ -192,7 +197,7 @@ public class PlayfabApiCalls : MonoBehaviour
     public void InitiateLeaderboardRefreshProcess()
     {
         // This flag stays true until the whole refresh coroutine has finished, including the final
-        // win-data read.
+        // win-data read, or one of its requests has failed.
         isRefreshingLeaderboards = true;
         StartCoroutine(RefreshLeaderboards());
     }
@@ -214,6 +219,7 @@ public class PlayfabApiCalls : MonoBehaviour
                 Debug.Log("User Data Can’t Updated");
                 Debug.Log(error.ErrorMessage);
                 Debug.Log(error.ErrorDetails);
+                StopAllCoroutines();
             });
     }
 
@@ -235,6 +241,7 @@ public class PlayfabApiCalls : MonoBehaviour
                 Debug.Log("Android Device Login Fail");
                 Debug.Log(error.ErrorMessage);
                 Debug.Log(error.ErrorDetails);
+                StopAllCoroutines();
             });
     }
 
@@ -291,6 +298,7 @@ public class PlayfabApiCalls : MonoBehaviour
                 Debug.Log("User Data Can’t Updated");
                 Debug.Log(error.ErrorMessage);
                 Debug.Log(error.ErrorDetails);
+                StopAllCoroutines();
             });
         // This always returns 0. The version codes reach callers only through PlayfabDataStore,
         // once the callback has set the flag.
@@ -324,6 +332,7 @@ public class PlayfabApiCalls : MonoBehaviour
                 Debug.Log("User Data Can’t Updated");
                 Debug.Log(error.ErrorMessage);
                 Debug.Log(error.ErrorDetails);
+                StopAllCoroutines();
             });
     }
 
@@ -343,6 +352,7 @@ public class PlayfabApiCalls : MonoBehaviour
                 Debug.Log("User Data Can’t Updated");
                 Debug.Log(error.ErrorMessage);
                 Debug.Log(error.ErrorDetails);
+                StopAllCoroutines();
             });
     }
 
@@ -406,6 +416,8 @@ public class PlayfabApiCalls : MonoBehaviour
                 Debug.Log("User Data Can’t Updated");
                 Debug.Log(error.ErrorMessage);
                 Debug.Log(error.ErrorDetails);
+                isRefreshingLeaderboards = false;
+                StopAllCoroutines();
             });
     }
 
@@ -457,6 +469,8 @@ public class PlayfabApiCalls : MonoBehaviour
                 Debug.Log(error.ErrorMessage);
                 Debug.Log(isGettingCurrentLeaderBoard);
                 Debug.Log(error.ErrorDetails);
+                isRefreshingLeaderboards = false;
+                StopAllCoroutines();
             });
     }
 
@@ -482,6 +496,7 @@ public class PlayfabApiCalls : MonoBehaviour
                 Debug.Log("User Data Can’t Updated");
                 Debug.Log(error.ErrorMessage);
                 Debug.Log(error.ErrorDetails);
+                StopAllCoroutines();
             });
     }
 
@@ -517,6 +532,8 @@ public class PlayfabApiCalls : MonoBehaviour
                 Debug.Log("User Data Can’t Updated");
                 Debug.Log(error.ErrorMessage);
                 Debug.Log(error.ErrorDetails);
+                isRefreshingLeaderboards = false;
+                StopAllCoroutines();
             });
     }
 
@@ -526,7 +543,8 @@ public class PlayfabApiCalls : MonoBehaviour
     /// <summary>
     /// This chain creates one test account per index and runs its steps in sequence. It logs in as
     /// "test2" followed by the index, sets a name, sets the win flag to false, and writes a random
-    /// score. isMakingTestAccount stays true until the statistic write succeeds.
+    /// score. isMakingTestAccount stays true until the statistic write succeeds; a failed step
+    /// stops the chain.
     /// </summary>
     void PlayFabCustomIDLogInTESTACCOUNTLOOPS(int i)
     {
@@ -544,6 +562,7 @@ public class PlayfabApiCalls : MonoBehaviour
                 Debug.Log("User Data Can’t Updated");
                 Debug.Log(error.ErrorMessage);
                 Debug.Log(error.ErrorDetails);
+                StopAllCoroutines();
             });
     }
 
@@ -562,6 +581,7 @@ public class PlayfabApiCalls : MonoBehaviour
                 Debug.Log("User Data Can’t Updated");
                 Debug.Log(error.ErrorMessage);
                 Debug.Log(error.ErrorDetails);
+                StopAllCoroutines();
             });
     }
 
@@ -591,6 +611,7 @@ public class PlayfabApiCalls : MonoBehaviour
                 Debug.Log("User Data Can’t Updated");
                 Debug.Log(error.ErrorMessage);
                 Debug.Log(error.ErrorDetails);
+                StopAllCoroutines();
             });
     }
     
@@ -616,6 +637,7 @@ public class PlayfabApiCalls : MonoBehaviour
                 Debug.Log("User Data Can’t Updated");
                 Debug.Log(error.ErrorMessage);
                 Debug.Log(error.ErrorDetails);
+                StopAllCoroutines();
             });
     }
 
@@ -642,8 +664,9 @@ public class PlayfabApiCalls : MonoBehaviour
     /// <summary>
     /// This runs each step in turn. It clears isPlayFabNextCallFinished, starts one request, and
     /// waits until that request's success callback sets the flag. Each step needs the data the
-    /// previous step stored in PlayfabDataStore, so the order matters.
-    /// isFinishedInitializingPlayFab is set only after every step has succeeded.
+    /// previous step stored in PlayfabDataStore, so the order matters. A failed request stops the
+    /// sequence, except a failed score submission, which it passes over.
+    /// isFinishedInitializingPlayFab is set only after every other step has succeeded.
     /// </summary>
     IEnumerator PlayFabLogInProcess()
     {
@@ -674,6 +697,32 @@ public class PlayfabApiCalls : MonoBehaviour
             PlayFabUpdateUserTitleDisplayName();
             yield return new WaitUntil(() => isPlayFabNextCallFinished == true);
         }
+
+        isPlayFabNextCallFinished = false;
+        PlayFabGetLeaderBoardVersionCodes();
+        yield return new WaitUntil(() => isPlayFabNextCallFinished == true);
+
+
+
+
+        // A stored version that differs from the server's active version means the weekly board
+        // has reset since the last run. The local best and current scores then go back to 1 before
+        // the submission below, so an old week's score is not submitted again. On a first run the
+        // stored default is 0.
+        int playerPrefsVersion = PlayerPrefs.GetInt("LeaderboardVersion", 0);
+        if (playerPrefsVersion != PlayfabDataStore.currentlyActiveLeaderboardVersionCode)
+        {
+            Debug.Log(">PLAYFAB: NOT CURRENT VERSION - RESETTING SCORES");
+            PlayerPrefs.SetInt("LeaderboardVersion", PlayfabDataStore.currentlyActiveLeaderboardVersionCode);
+
+            ScoreCurrencyManager.Instance.BestScore = 1;
+            ScoreCurrencyManager.Instance.CurrentScore = 1;
+        }
+        else
+        {
+            Debug.Log(">PLAYFAB: USER IS ON CURRENT VERSION");
+        }
+
 
         isPlayFabNextCallFinished = false;
         PlayFabGetLeaderboardWinData();
@@ -716,33 +765,6 @@ public class PlayfabApiCalls : MonoBehaviour
             PlayFabUpdatePlayerClaimedRewardData(false);
             yield return new WaitUntil(() => isPlayFabNextCallFinished == true);
         }
-
-
-
-        isPlayFabNextCallFinished = false;
-        PlayFabGetLeaderBoardVersionCodes();
-        yield return new WaitUntil(() => isPlayFabNextCallFinished == true);
-
-
-
-
-        // A stored version that differs from the server's active version means the weekly board
-        // has reset since the last run. The local best and current scores then go back to 1 so an
-        // old week's score is not submitted again. On a first run the stored default is 0.
-        int playerPrefsVersion = PlayerPrefs.GetInt("LeaderboardVersion", 0);
-        if (playerPrefsVersion != PlayfabDataStore.currentlyActiveLeaderboardVersionCode)
-        {
-            Debug.Log(">PLAYFAB: NOT CURRENT VERSION - RESETTING SCORES");
-            PlayerPrefs.SetInt("LeaderboardVersion", PlayfabDataStore.currentlyActiveLeaderboardVersionCode);
-
-            ScoreCurrencyManager.Instance.BestScore = 1;
-            ScoreCurrencyManager.Instance.CurrentScore = 1;
-        }
-        else
-        {
-            Debug.Log(">PLAYFAB: USER IS ON CURRENT VERSION");
-        }
-
 
 
 

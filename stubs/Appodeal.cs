@@ -1,6 +1,7 @@
 // Stand-in for the Appodeal Unity SDK (AppodealAds.Unity.Api and AppodealAds.Unity.Common). The ad
 // service is not rebuilt here: an ad of each type given to initialize loads one second of game time
-// later, and again one second after each show; show uses the ad and calls the registered listener.
+// later, and again one second after each show or cache; show uses the ad and calls the registered
+// listener.
 using System.Collections.Generic;
 using AppodealAds.Unity.Common;
 using UnityEngine;
@@ -33,6 +34,12 @@ namespace AppodealAds.Unity.Api
 			rewardedVideoListener = null;
 			interstitialListener = null;
 			bannerListener = null;
+			cache (adTypes);
+		}
+
+		/// <summary>Loads each given type again, a second later.</summary>
+		public static void cache (int adTypes)
+		{
 			foreach (int adType in new[] { INTERSTITIAL, BANNER, REWARDED_VIDEO })
 				if ((adTypes & adType) != 0) loadTimes[adType] = Time.time + 1;
 		}

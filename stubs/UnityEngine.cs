@@ -152,6 +152,8 @@ namespace UnityEngine
 
 		public void StartCoroutine (IEnumerator routine) { Engine.StartCoroutine (this, routine); }
 
+		public void StopAllCoroutines () { Engine.StopCoroutines (this); }
+
 		public void Invoke (string methodName, float time) { Engine.invokes.Add ((this, methodName, Time.time + time)); }
 	}
 
@@ -200,7 +202,7 @@ namespace UnityEngine
 			foreach (var invoke in invokes.ToArray ())
 				if (invoke.time <= Time.time) { invokes.Remove (invoke); if (invoke.behaviour) Call (invoke.behaviour, invoke.methodName); }
 			foreach (var routine in routines.ToArray ())
-				if (routine.frame < frameCount) Resume (routine);
+				if (routine.frame < frameCount && routines.Contains (routine)) Resume (routine);
 		}
 
 		/// <summary>Removes every object and everything pending, for the tests.</summary>
@@ -246,6 +248,9 @@ namespace UnityEngine
 			routines.Add (routine);
 			Resume (routine);
 		}
+
+		// A coroutine that stops itself runs on to its next yield, as in the engine, and no further.
+		internal static void StopCoroutines (MonoBehaviour owner) { routines.RemoveAll (routine => routine.owner == owner); }
 
 		// Runs the coroutine on to its next yield once what it waits for is due: null waits one
 		// frame, WaitForSeconds that much game time, WaitUntil until its predicate holds.

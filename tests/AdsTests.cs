@@ -52,9 +52,11 @@ public class AdsTests : SceneTest
 		Assert.Contains ("UNITY ADS FILLER: autoAdInterstitial", log.ToString ());
 		Assert.Equal (10, Scores.Currency);
 
-		// An expired Appodeal video falls back to the generic rewarded placement, which pays.
+		// An expired Appodeal ad is not a request: nothing is shown and nothing is paid.
 		Scene.ads.onRewardedVideoExpired ();
-		Assert.Equal (20, Scores.Currency);
+		Scene.ads.onInterstitialExpired ();
+		Assert.Equal (2, Regex.Matches (log.ToString (), "UNITY ADS FILLER").Count);
+		Assert.Equal (10, Scores.Currency);
 	}
 
 	[Fact]

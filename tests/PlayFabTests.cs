@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Text.RegularExpressions;
 using PlayFab;
 using PlayFab.ClientModels;
 using UnityEngine;
@@ -23,6 +24,11 @@ public class PlayFabTests : SceneTest
 		string value = "unread";
 		PlayFabClientAPI.GetUserData (new GetUserDataRequest (), result => value = result.Data.GetValueOrDefault ("leaderboard_win")?.Value, error => { });
 		return value;
+	}
+
+	static void SetWinData (string value)
+	{
+		PlayFabClientAPI.UpdateUserData (new UpdateUserDataRequest { Data = new Dictionary<string, string> { { "leaderboard_win", value } } }, result => { }, error => { });
 	}
 
 	static void LogInAgain ()
@@ -80,13 +86,31 @@ public class PlayFabTests : SceneTest
 		LogInAgain ();
 		Assert.Equal ((300, 300), (MyScore (), Scores.BestScore));
 
-		PlayFabClientAPI.UpdateUserData (new UpdateUserDataRequest { Data = new Dictionary<string, string> { { "leaderboard_win", "true" } } }, result => { }, error => { });
+		SetWinData ("true");
 		LogInAgain ();
 		Assert.Equal (1, MyScore ());
 
+		// The first launch after the weekly reset sends none of last week's best to the new board.
+		SetWinData ("false");
 		PlayerPrefs.SetInt ("LeaderboardVersion", 0);
 		LogInAgain ();
-		Assert.Equal (1, Scores.BestScore);
+		Assert.Equal ((1, 1), (MyScore (), Scores.BestScore));
+	}
+
+	[Theory]
+	[InlineData ("LoginWithAndroidDeviceID")]
+	[InlineData ("GetAccountInfo")]
+	[InlineData ("ExecuteCloudScript")]
+	public void AFailedLogInStepLeavesNoLogInWaitingSoTheNextRunsOnce (string failingCall)
+	{
+		Scene.Wait (1);
+		PlayFabClientAPI.testFailingCall = failingCall;
+		LogInAgain ();
+		PlayFabClientAPI.testFailingCall = null;
+		log.GetStringBuilder ().Clear ();
+		LogInAgain ();
+
+		Assert.Single (Regex.Matches (log.ToString (), ">PLAYFAB DATA: playFabID"));
 	}
 
 	[Fact]
@@ -121,6 +145,12 @@ public class PlayFabTests : SceneTest
 		Assert.Equal ("6. " + PlayfabDataStore.displayName + " 1", Scene.playerCurrentEntry.text);
 		Assert.Equal ("", Scene.playerLastWeekEntry.text);
 		Assert.Matches (@"^\d+d \d\d:\d\d:\d\d$", Scene.countDown.text);
+
+		// A failed fetch ends the refresh.
+		PlayFabClientAPI.testFailingCall = "GetLeaderboard";
+		Scene.playFab.InitiateLeaderboardRefreshProcess ();
+		Scene.Wait (1);
+		Assert.False (Scene.playFab.isRefreshingLeaderboards);
 	}
 
 	[Fact]

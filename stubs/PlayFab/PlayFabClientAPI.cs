@@ -7,6 +7,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Runtime.CompilerServices;
 using System.Text.Json;
 using PlayFab.ClientModels;
 
@@ -49,6 +50,9 @@ namespace PlayFab
 		static int version;
 		static DateTime nextReset;
 
+		/// <summary>Not PlayFab API: the client call that fails, as with no network, for the tests.</summary>
+		public static string testFailingCall;
+
 		static PlayFabClientAPI () { ResetTitle (); }
 
 		/// <summary>Not PlayFab API: the title as it stands before any player of this game, for the tests.</summary>
@@ -57,6 +61,7 @@ namespace PlayFab
 			accounts = new Dictionary<string, Player> ();
 			players = new List<Player> ();
 			current = null;
+			testFailingCall = null;
 			version = 1;
 			DateTime today = DateTime.UtcNow.Date;
 			nextReset = today.AddDays (((int)DayOfWeek.Monday - (int)today.DayOfWeek + 6) % 7 + 1);
@@ -69,11 +74,12 @@ namespace PlayFab
 			}
 		}
 
-		static void Answer<TResult> (Action<TResult> resultCallback, Action<PlayFabError> errorCallback, Func<TResult> answer, bool needsLogIn = true)
+		static void Answer<TResult> (Action<TResult> resultCallback, Action<PlayFabError> errorCallback, Func<TResult> answer, bool needsLogIn = true, [CallerMemberName] string call = null)
 		{
 			for (; DateTime.UtcNow >= nextReset; nextReset = nextReset.AddDays (7)) version++;
 			TResult result;
 			try {
+				if (call == testFailingCall) throw new Refused ("Cannot reach the server");
 				if (needsLogIn && current == null) throw new Refused ("Must be logged in to call this method");
 				result = answer ();
 			} catch (Refused refused) {
