@@ -274,15 +274,14 @@ public class PlayfabApiCalls : MonoBehaviour
     {
         var request = new GetPlayerStatisticVersionsRequest
         {
-            StatisticName = "leaderboard_score"
+            StatisticName = playFabStatisticName
         };
         PlayFabClientAPI.GetPlayerStatisticVersions(request,
             result =>
             {
                 // The last entry in StatisticVersions is taken as the active version. For example,
                 // versions 5, 6 and 7 give a current version of 7 and a last-week version of 6.
-                int worldRecord = (int)result.StatisticVersions[result.StatisticVersions.Count - 1].Version;
-                PlayfabDataStore.currentlyActiveLeaderboardVersionCode = worldRecord;
+                PlayfabDataStore.currentlyActiveLeaderboardVersionCode = (int)result.StatisticVersions[result.StatisticVersions.Count - 1].Version;
                 // With version 0 there is no earlier week, so the last-week code keeps whatever
                 // value it already had.
                 if (PlayfabDataStore.currentlyActiveLeaderboardVersionCode != 0)
@@ -364,7 +363,7 @@ public class PlayfabApiCalls : MonoBehaviour
     {
         var request = new GetLeaderboardAroundPlayerRequest()
         {
-            StatisticName = "leaderboard_score",
+            StatisticName = playFabStatisticName,
             Version = (isGettingCurrentLeaderBoard) ? PlayfabDataStore.currentlyActiveLeaderboardVersionCode : PlayfabDataStore.lastWeekLeaderboardVersionCode,
             MaxResultsCount = 1
         };
@@ -428,7 +427,7 @@ public class PlayfabApiCalls : MonoBehaviour
         {
             MaxResultsCount = 25,
             StartPosition = 0,
-            StatisticName = "leaderboard_score",
+            StatisticName = playFabStatisticName,
             Version = (isGettingCurrentLeaderBoard) ? PlayfabDataStore.currentlyActiveLeaderboardVersionCode : PlayfabDataStore.lastWeekLeaderboardVersionCode
         };
         PlayFabClientAPI.GetLeaderboard(request,
