@@ -30,6 +30,6 @@ public class ScoreCurrencyManager : MonoBehaviour
 	{
 		PlayerPrefs.SetInt ("Currency", Currency + amount);
 
-		UnityEngine.Debug.Log ("CURRENCY +" + amount + (isAdReward ? " FROM AD" : "") + ": " + Currency);
+		Debug.Log ("CURRENCY +" + amount + (isAdReward ? " FROM AD" : "") + ": " + Currency);
 	}
 }

@@ -23,18 +23,18 @@ public class UnityAds : MonoBehaviour
 
 	public void ShowUnityAdFiller (string placementName)
 	{
-		UnityEngine.Debug.Log ("UNITY ADS FILLER: " + placementName);
+		Debug.Log ("UNITY ADS FILLER: " + placementName);
 
 		if (Advertisement.IsReady (placementName)) {
 			Advertisement.Show (placementName, new ShowOptions { resultCallback = result => HandleShowResult (placementName, result) });
 		} else {
-			UnityEngine.Debug.Log ("UNITY ADS NOT READY");
+			Debug.Log ("UNITY ADS NOT READY");
 		}
 	}
 
 	private void HandleShowResult (string placementName, ShowResult result)
 	{
-		UnityEngine.Debug.Log ("UNITY ADS RESULT: " + result);
+		Debug.Log ("UNITY ADS RESULT: " + result);
 
 		// Only rewarded placements pay. The interstitial fillers ("autoAdInterstitial" and "") do not.
 		if (result == ShowResult.Finished && placementName != null && placementName.EndsWith ("rewardedVideo", StringComparison.OrdinalIgnoreCase)) {

@@ -53,7 +53,7 @@ namespace AppodealAds.Unity.Api
 		public static bool show (int adType, string placement)
 		{
 			if (!isLoaded (adType)) return false;
-			UnityEngine.Debug.Log ("APPODEAL STAND-IN: showing ad type " + adType + " on placement " + placement);
+			Debug.Log ("APPODEAL STAND-IN: showing ad type " + adType + " on placement " + placement);
 			loadTimes[adType] = Time.time + 1;
 			if (adType == REWARDED_VIDEO && rewardedVideoListener != null) {
 				rewardedVideoListener.onRewardedVideoShown ();
@@ -68,7 +68,7 @@ namespace AppodealAds.Unity.Api
 			return true;
 		}
 
-		public static void hide (int adType) { UnityEngine.Debug.Log ("APPODEAL STAND-IN: hiding ad type " + adType); }
+		public static void hide (int adType) { Debug.Log ("APPODEAL STAND-IN: hiding ad type " + adType); }
 
 		public static void setRewardedVideoCallbacks (IRewardedVideoAdListener listener) { rewardedVideoListener = listener; }
 		public static void setInterstitialCallbacks (IInterstitialAdListener listener) { interstitialListener = listener; }
